@@ -4,7 +4,6 @@ using System.Text;
 using System.Collections;
 using System.Runtime.InteropServices;
 using cob3.cob_set;
-using cob3.Function;
 
 
 namespace cobtoc01

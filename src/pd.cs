@@ -1,0 +1,155 @@
+using System;
+using System.Text.RegularExpressions;
+using cobtoc01;
+
+namespace cob3.cob_set
+{
+    //procedure division 1行ごとにPerlを出力
+    public static class pd
+    {
+        //ary_clear
+        public static Int32 RTN = 100;
+        public static string[] Rtn = new string[RTN];
+        public static string[] Etn = new string[RTN];
+
+        //Hout 次の位置
+        public static Int32 Pcnt = 0;
+
+        //節段落名 proc_paraで登録
+        public static Int32 Pa_idx = 0;
+        public static string[] Para = new string[3000];
+        public static Int32[] Pa_kbn = new Int32[3000];//1節 0段落
+        public static Int32[] Pa_ichi = new Int32[3000];//ラベルのHout位置
+
+        //ブロックの深さとその字下げ
+        public static Int32 if_dep = 0;
+        public static string dep0 = "";
+
+        //今の節名
+        private static string sec = "";
+
+        public static void if_depth(Int32 kbn, ref string dep, Int32 depth)
+        {
+            dep0 = "".PadLeft(3 * (kbn + depth), ' ');
+            dep = dep0;
+        }
+
+        public static void proc_codegen(Int32 Call_cd, string s)
+        {
+            //proc_paraで出力済み
+            if (s == "exit") return;
+
+            //節段落名
+            if (s[0] == '_')
+            {
+                unit_start();
+                return;
+            }
+
+            string[] ss = tokens(s);
+            Int32 n = ss.Length;
+            string st = String.Join(" ", ss);
+
+            if (ss[0] == "display")
+            {
+                string sx = "print ";
+                for (Int32 i = 1; i < n; i++) sx += opd(ss[i]) + ", ";
+                w(sx + "\"\\n\";");
+            }
+            else
+            if (st == "stop run" || st == "goback" || st == "exit program")
+            {
+                w("exit;");
+            }
+            else
+            {
+                Console.WriteLine("proc_codegen 命令？ " + s);
+                Environment.Exit(0);
+            }
+        }
+
+        //1行出力
+        private static void w(string sx)
+        {
+            string d = "";
+            if_depth(0, ref d, if_dep);
+            CobolTranslator.Fwrite("w01", "", d + sx + "\r\n");
+        }
+
+        //空白で分ける ""内は分けない
+        private static string[] tokens(string s)
+        {
+            string[] ss = new string[s.Length + 1];
+            Int32 n = 0;
+            Int32 q = 0;
+            string t = "";
+            for (Int32 i = 0; i < s.Length; i++)
+            {
+                if (s[i] == '"') q = 1 - q;
+                if (s[i] == ' ' && q == 0)
+                {
+                    if (t != "") ss[n++] = t;
+                    t = "";
+                    continue;
+                }
+                t += s[i];
+            }
+            if (t != "") ss[n++] = t;
+
+            Array.Resize(ref ss, n);
+            return ss;
+        }
+
+        //オペランド 変数は$name 数字 "..." space zero
+        private static string opd(string t)
+        {
+            if (t[0] == '"') return t;
+            if (t == "space" || t == "spaces") return "\" \"";
+            if (t == "zero" || t == "zeros" || t == "zeroes") return "0";
+
+            Int32 sign = 0;
+            Int32 kes = 0;
+            string tx = t;
+            if (!CobolTranslator.Hvar.ContainsKey(t) &&
+                CobolTranslator.CheckNumericLiteral("9", ref sign, ref kes, ref tx) == 1) return tx;
+
+            //tbl[ix-1] substr(name,3-1,2)の中も
+            return Regex.Replace(t, @"(?<![\w$])[A-Za-z_]\w*", m =>
+                CobolTranslator.Hvar.ContainsKey(m.Value) ? "$" + m.Value : m.Value);
+        }
+
+        //節段落の始め ラベル位置に前の終わりと sub を入れる
+        private static void unit_start()
+        {
+            Int32 k = Pa_idx - 1;
+            string sx = "";
+            CobolTranslator.Fread("w01", Pa_ichi[k], ref sx);
+
+            string head = "static void " + Para[k] + "()\r\n{\r\n";
+            if (k > 0) head = unit_end(k - 1, k) + "}\r\n" + head;
+            CobolTranslator.Frewrite("w01", Pa_ichi[k], head + sx);
+
+            if (Pa_kbn[k] == 1) sec = Para[k];
+
+            //最後の終わりと最初の呼び出し
+            CobolTranslator.Hout3[0] = unit_end(k, -1) + "}\r\n&" + Para[0] + "();\r\n";
+            CobolTranslator.Hout3ix = 1;
+        }
+
+        //PERFORMの終わりならreturn 次の節段落へgoto 最後はexit
+        private static string unit_end(Int32 u, Int32 next)
+        {
+            string sx = "";
+            if (Pa_kbn[u] == 0) sx = unit_ret(Para[u]);
+            if ((next < 0 || Pa_kbn[next] == 1) && sec != "") sx += unit_ret(sec);
+
+            if (next < 0) return sx + "exit;\r\n";
+            return sx + "goto &" + Para[next] + ";\r\n";
+        }
+
+        private static string unit_ret(string p)
+        {
+            return "return if ($Etn[-1] eq \"" + p + "\");\r\n";
+        }
+    }
+}
