@@ -749,7 +749,7 @@ namespace cobtoc01
                 string s4 = "";
                 Int32 p2 = -1;
 
-                // "x { 3 : 2 }" becomes "substr( x ,32)" here. ":" is replaced by "-1," to turn
+                // "x { 3 : 2 }" becomes "substr(x,3-1,2)" here. ":" is replaced by "-1," to turn
                 // the 1-based COBOL start into a 0-based offset. When the length is left out, as
                 // in "{ 3 : }", ":" becomes "-1" alone and substr runs to the end of the string.
                 for (Int32 i = 0; i < cnt; i++)
@@ -757,6 +757,7 @@ namespace cobtoc01
                     if (ss[i] == "{")
                     {
                         ss[i] = "";
+                        s4 = ""; p2 = -1;
                         for (Int32 j = i + 1; j < cnt; j++)
                         {
                             if (ss[j] == ":")

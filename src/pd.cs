@@ -57,6 +57,86 @@ namespace cob3.cob_set
                 w(sx + "\"\\n\";");
             }
             else
+            if (ss[0] == "move")
+            {
+                for (Int32 j = find(ss, "to", 1) + 1; j < n; j++) store(ss[j], opd(ss[1]));
+            }
+            else
+            if (ss[0] == "compute")
+            {
+                Int32 e = find(ss, "=", 1);
+                for (Int32 j = 1; j < e; j++) store(ss[j], list(ss, e + 1, n, " "));
+            }
+            else
+            if (ss[0] == "add" || ss[0] == "subtract")
+            {
+                //add A... to B... / add A... [to B] giving C... / subtract A... from B... [giving C...]
+                string op = ss[0] == "add" ? "to" : "from";
+                Int32 t = find(ss, op, 1);
+                Int32 g = find(ss, "giving", 1);
+                string a = "(" + list(ss, 1, Math.Min(t, g), " + ") + ")";
+                if (ss[0] == "add" && g < n)
+                {
+                    if (t < g) a = a + " + " + list(ss, t + 1, g, " + ");
+                    for (Int32 j = g + 1; j < n; j++) store(ss[j], a);
+                }
+                else
+                if (g < n)
+                {
+                    for (Int32 j = g + 1; j < n; j++) store(ss[j], opd(ss[t + 1]) + " - " + a);
+                }
+                else
+                {
+                    for (Int32 j = t + 1; j < n; j++)
+                        store(ss[j], opd(ss[j]) + (op == "to" ? " + " : " - ") + a);
+                }
+            }
+            else
+            if (ss[0] == "multiply")
+            {
+                //multiply A by B... [giving C...]
+                Int32 b = find(ss, "by", 1);
+                Int32 g = find(ss, "giving", b);
+                if (g < n)
+                    for (Int32 j = g + 1; j < n; j++) store(ss[j], opd(ss[1]) + " * " + opd(ss[b + 1]));
+                else
+                    for (Int32 j = b + 1; j < n; j++) store(ss[j], opd(ss[1]) + " * " + opd(ss[j]));
+            }
+            else
+            if (ss[0] == "divide")
+            {
+                //divide A into B... [giving C...] / divide A by B giving C... [remainder R]
+                Int32 x = find(ss, "into", 1);
+                string dvs = opd(ss[1]);
+                string dvd = x < n ? opd(ss[x + 1]) : dvs;
+                if (x == n)
+                {
+                    x = find(ss, "by", 1);
+                    dvs = opd(ss[x + 1]);
+                }
+                Int32 g = find(ss, "giving", x);
+                Int32 r = find(ss, "remainder", x);
+                if (g == n)
+                    for (Int32 j = x + 1; j < r; j++) store(ss[j], opd(ss[j]) + " / " + dvs);
+                else
+                    for (Int32 j = g + 1; j < r; j++) store(ss[j], dvd + " / " + dvs);
+
+                //被除数 - 商 * 除数
+                if (r < n) store(ss[r + 1], dvd + " - " + opd(ss[g + 1]) + " * " + dvs);
+            }
+            else
+            if (ss[0] == "set")
+            {
+                //set I to N / set I up by N / set I down by N
+                Int32 t = find(ss, "to", 1);
+                Int32 u = Math.Min(find(ss, "up", 1), find(ss, "down", 1));
+                if (t < n)
+                    for (Int32 j = 1; j < t; j++) store(ss[j], opd(ss[t + 1]));
+                else
+                    for (Int32 j = 1; j < u; j++)
+                        store(ss[j], opd(ss[j]) + (ss[u] == "up" ? " + " : " - ") + opd(ss[u + 2]));
+            }
+            else
             if (st == "stop run" || st == "goback" || st == "exit program")
             {
                 w("exit;");
@@ -98,6 +178,47 @@ namespace cob3.cob_set
 
             Array.Resize(ref ss, n);
             return ss;
+        }
+
+        //語の位置 なければ長さ
+        private static Int32 find(string[] ss, string sx, Int32 from)
+        {
+            for (Int32 i = from; i < ss.Length; i++)
+            {
+                if (ss[i] == sx) return i;
+            }
+            return ss.Length;
+        }
+
+        //ss[from]からss[to-1]までのオペランドをopでつなぐ
+        private static string list(string[] ss, Int32 from, Int32 to, string op)
+        {
+            string sx = "";
+            for (Int32 i = from; i < to; i++)
+            {
+                if (i > from) sx += op;
+                sx += opd(ss[i]);
+            }
+            return sx;
+        }
+
+        //代入 数字項目は小数以下Kes桁まで残し、整数項目は小数を落とす
+        private static void store(string t, string v)
+        {
+            string val = "";
+            if (CobolTranslator.Hvarsh(t, ref val) && CobolTranslator.PictureClause.IndexOf("x") < 0)
+            {
+                if (CobolTranslator.DecimalPlaces > 0)
+                {
+                    string p = "1".PadRight(CobolTranslator.DecimalPlaces + 1, '0');
+                    v = "int(sprintf(\"%.15g\", (" + v + ") * " + p + ")) / " + p;
+                }
+                else
+                {
+                    v = "int(sprintf(\"%.15g\", " + v + "))";
+                }
+            }
+            w(opd(t) + " = " + v + ";");
         }
 
         //オペランド 変数は$name 数字 "..." space zero
