@@ -137,6 +137,35 @@ namespace cob3.cob_set
                         store(ss[j], opd(ss[j]) + (ss[u] == "up" ? " + " : " - ") + opd(ss[u + 2]));
             }
             else
+            if (ss[0] == "if")
+            {
+                w("if (" + cond(ss, 1, n) + ") {");
+                if_dep++;
+            }
+            else
+            if (st == "else")
+            {
+                if_dep--;
+                w("} else {");
+                if_dep++;
+            }
+            else
+            if (st == "end-if" || st == "end-perform")
+            {
+                if_dep--;
+                w("}");
+            }
+            else
+            if (ss[0] == "perform")
+            {
+                perform(ss, s);
+            }
+            else
+            if (ss[0] == "go" && n == 3)
+            {
+                w("goto &" + ss[2] + ";");
+            }
+            else
             if (st == "stop run" || st == "goback" || st == "exit program")
             {
                 w("exit;");
@@ -146,6 +175,113 @@ namespace cob3.cob_set
                 Console.WriteLine("proc_codegen 命令？ " + s);
                 Environment.Exit(0);
             }
+        }
+
+        //perform P [thru Q] [N times | until COND | varying I from A by B until COND]
+        //Pがなければ end-perform までのループ
+        private static void perform(string[] ss, string s)
+        {
+            Int32 n = ss.Length;
+            Int32 i = 1;
+            string call = "";
+            if (n > 1 && CobolTranslator.Hparag.ContainsKey(ss[1]))
+            {
+                string q = ss[1];
+                i = 2;
+                if (i < n && (ss[i] == "thru" || ss[i] == "through"))
+                {
+                    q = ss[i + 1];
+                    i = i + 2;
+                }
+                call = "push(@Etn, \"" + q + "\"); &" + ss[1] + "(); pop(@Etn);";
+            }
+
+            string loop = "";
+            if (i < n && ss[n - 1] == "times")
+            {
+                loop = "for (1 .. " + opd(ss[i]) + ") {";
+            }
+            else
+            if (i < n && ss[i] == "until")
+            {
+                loop = "until (" + cond(ss, i + 1, n) + ") {";
+            }
+            else
+            if (i < n && ss[i] == "varying")
+            {
+                string v = opd(ss[i + 1]);
+                loop = "for (" + v + " = " + opd(ss[i + 3]) + "; !(" + cond(ss, find(ss, "until", i) + 1, n) +
+                       "); " + v + " += " + opd(ss[i + 5]) + ") {";
+            }
+            else
+            if (call == "" || i < n)
+            {
+                Console.WriteLine("proc_codegen perform？ " + s);
+                Environment.Exit(0);
+            }
+
+            if (loop == "")
+            {
+                w(call);
+                return;
+            }
+
+            w(loop);
+            if_dep++;
+            if (call != "")
+            {
+                w(call);
+                if_dep--;
+                w("}");
+            }
+        }
+
+        //条件 片方が "..." space x項目なら文字で比較 ほかは数字で比較
+        private static string[] rel = { "=", ">", "<", ">=", "<=" };
+        private static string[] rel_n = { "==", ">", "<", ">=", "<=", "!=" };
+        private static string[] rel_s = { "eq", "gt", "lt", "ge", "le", "ne" };
+        private static Int32[] rel_not = { 5, 4, 3, 2, 1 };
+
+        private static string cond(string[] ss, Int32 from, Int32 to)
+        {
+            string sx = "";
+            Int32 ng = 0;
+            for (Int32 i = from; i < to; i++)
+            {
+                //not A = B と A not = B は次の比較を反対に
+                if (ss[i] == "not" && i + 1 < to && ss[i + 1] != "(")
+                {
+                    ng = 1;
+                    continue;
+                }
+
+                string t = ss[i];
+                Int32 k = Array.IndexOf(rel, t);
+                if (k >= 0)
+                {
+                    if (ng == 1) k = rel_not[k];
+                    ng = 0;
+                    Int32 l = ss[i - 1] == "not" ? i - 2 : i - 1;
+                    t = (is_str(ss[l]) || is_str(ss[i + 1])) ? rel_s[k] : rel_n[k];
+                }
+                else
+                if (t == "and") t = "&&";
+                else
+                if (t == "or") t = "||";
+                else
+                if (t == "not") t = "!";
+                else t = opd(t);
+
+                sx += (sx == "" ? "" : " ") + t;
+            }
+            return sx;
+        }
+
+        private static bool is_str(string t)
+        {
+            string val = "";
+            if (t[0] == '"' || t == "space" || t == "spaces") return true;
+            return CobolTranslator.Hvarsh(t, ref val) && CobolTranslator.PictureClause.IndexOf("x") >= 0;
         }
 
         //1行出力

@@ -46,5 +46,39 @@ namespace cobtoc01.Tests
                 "display v \" \" v { 4 : } w { 6 : 1 }\n");
             Assert.Equal("7 14 21 22\n14 12 21 14\n21 7\nq=3 r=2\n3.33 3\n4 5\n9\nbcdxyz xyzf\n", o);
         }
+    
+        [Fact]
+        public void Control_verbs_perform_go_to_and_if_run_as_cobol_does()
+        {
+            string data = "^+t\n^_i 01|9(3)|0|0|+|0|0|3|0\n^_k 01|9(3)|0|0|+|0|0|3|0\n^_s 01|x(3)|0|0|+|0|0|3|0\n";
+            string o = Cob.Run(data,
+                "_main section\nperform _a thru _b\nperform _a 2 times\nmove 0 to k\n" +
+                "perform _inc until k >= 3\ndisplay \"k\" k\nperform _v varying i from 1 by 2 until i > 5\n" +
+                "perform 2 times\ndisplay \"t\"\nend-perform\nperform until k = 0\nsubtract 1 from k\nend-perform\n" +
+                "perform varying i from 3 by -1 until i < 1\ndisplay \"i\" i\nend-perform\n" +
+                "perform _sec2\nperform _g\nmove \"abc\" to s\nmove 10 to i\n" +
+                "if s = \"abc\" and ( i > 9 or k = 1 )\nif not s = \"abd\"\ndisplay \"n1\"\nelse\ndisplay \"bad1\"\nend-if\n" +
+                "else\ndisplay \"bad2\"\nend-if\nstop run\n" +
+                "_a\ndisplay \"a\"\n_b\ndisplay \"b\"\n_inc\nadd 1 to k\n_v\ndisplay \"v\" i\n" +
+                "_g\ndisplay \"g\" k\nadd 1 to k\nif k < 3\ngo to _g\nend-if\n" +
+                "_sec2 section\ndisplay \"s2\"\n_x\ndisplay \"x\"\n_sec3 section\ndisplay \"s3\"\n");
+            Assert.Equal("a b a a k3 v1 v3 v5 t t i3 i2 i1 s2 x g0 g1 g2 n1 ", o.Replace("\n", " "));
+        }
+
+        [Fact]
+        public void Conditions_compare_x_items_literals_and_spaces_as_strings_the_rest_as_numbers()
+        {
+            string data = "^+t\n^_s1 01|x(2)|0|0|+|0|0|2|0\n^_s2 01|x(2)|0|0|+|0|0|2|0\n" +
+                "^_n1 01|9(2)|0|0|+|0|0|2|0\n^_n2 01|9(2)|0|0|+|0|0|2|0\n";
+            string[] conds = { "s1 < s2", "n1 > n2", "n1 = 10.0", "n1 not = 10", "not n1 < n2",
+                               "s1 not > s2", "s2 = spaces", "not ( n1 = 9 or n2 = 10 )" };
+            string proc = "move \"10\" to s1\nmove \"9\" to s2\nmove 10 to n1\nmove 9 to n2\n";
+            foreach (string c in conds)
+            {
+                if (c == "s2 = spaces") proc += "move space to s2\n";
+                proc += "if " + c + "\ndisplay \"Y\"\nelse\ndisplay \"N\"\nend-if\n";
+            }
+            Assert.Equal("YYYNYYYY", Cob.Run(data, proc).Replace("\n", ""));
+        }
     }
 }
