@@ -150,7 +150,7 @@ namespace cob3.cob_set
                 if_dep++;
             }
             else
-            if (st == "end-if" || st == "end-perform")
+            if (st == "end-if" || st == "end-perform" || st == "end-read")
             {
                 if_dep--;
                 w("}");
@@ -164,6 +164,83 @@ namespace cob3.cob_set
             if (ss[0] == "go" && n == 3)
             {
                 w("goto &" + ss[2] + ";");
+            }
+            else
+            if (ss[0] == "open")
+            {
+                //open input|output|extend F... 読込 作成 追加
+                string m = "";
+                for (Int32 j = 1; j < n; j++)
+                {
+                    if (ss[j] == "input") m = "<";
+                    else
+                    if (ss[j] == "output") m = ">";
+                    else
+                    if (ss[j] == "extend") m = ">>";
+                    else
+                        w("open(F_" + ss[j] + ", \"" + m + "\", " + file_path(ss[j]) +
+                          ") or die \"open " + ss[j] + ": $!\\n\";");
+                }
+            }
+            else
+            if (ss[0] == "close")
+            {
+                for (Int32 j = 1; j < n; j++) w("close(F_" + ss[j] + ");");
+            }
+            else
+            if (ss[0] == "read")
+            {
+                //次の行をレコードに入れ基本項目に分ける at end は end-read まで
+                string r = file_rec(ss[1]);
+                w("if (defined($" + r + " = <F_" + ss[1] + ">)) {");
+                if_dep++;
+                w("chomp($" + r + ");");
+                string val = "";
+                if (CobolTranslator.Hchild.ContainsKey(r))
+                {
+                    foreach (string e in elems(r).Split(','))
+                    {
+                        CobolTranslator.Hvarsh(e, ref val);
+                        string sx = "$" + e + " = substr($" + r + ", " + CobolTranslator._Offs + ", " + CobolTranslator._Keta + ")";
+                        if (CobolTranslator.PictureClause.IndexOf("x") < 0) sx += " / " + pow10(CobolTranslator.DecimalPlaces);
+                        w(sx + ";");
+                    }
+                }
+                if_dep--;
+                w("} else {");
+                if_dep++;
+            }
+            else
+            if (ss[0] == "write")
+            {
+                //基本項目から行を作りレコードのファイルへ 英数字は左詰め空白 数字は右詰めゼロ
+                string val = "";
+                string r = ss[1];
+                CobolTranslator.Hvarsh(r, ref val);
+                string f = CobolTranslator.ParentItem;
+                if (CobolTranslator.Hchild.ContainsKey(r))
+                {
+                    string fmt = "";
+                    string arg = "";
+                    foreach (string e in elems(r).Split(','))
+                    {
+                        CobolTranslator.Hvarsh(e, ref val);
+                        Int32 k = CobolTranslator._Keta;
+                        if (CobolTranslator.PictureClause.IndexOf("x") >= 0)
+                        {
+                            fmt += "%-" + k + "." + k + "s";
+                            arg += ", $" + e;
+                        }
+                        else
+                        {
+                            fmt += "%0" + k + ".0f";
+                            arg += ", $" + e;
+                            if (CobolTranslator.DecimalPlaces > 0) arg += " * " + pow10(CobolTranslator.DecimalPlaces);
+                        }
+                    }
+                    w("$" + r + " = sprintf(\"" + fmt + "\"" + arg + ");");
+                }
+                w("print F_" + f + " $" + r + ", \"\\n\";");
             }
             else
             if (st == "stop run" || st == "goback" || st == "exit program")
@@ -284,6 +361,51 @@ namespace cob3.cob_set
             return CobolTranslator.Hvarsh(t, ref val) && CobolTranslator.PictureClause.IndexOf("x") >= 0;
         }
 
+        //SELECT ASSIGN 固定のパスか環境変数
+        private static string file_path(string f)
+        {
+            if (CobolTranslator.Hsele.ContainsKey(f)) return "\"" + CobolTranslator.Hsele[f] + "\"";
+            if (CobolTranslator.Hsele2.ContainsKey(f)) return "$ENV{" + CobolTranslator.Hsele2[f] + "}";
+
+            Console.WriteLine("proc_codegen ファイル？ " + f);
+            Environment.Exit(0);
+            return "";
+        }
+
+        //ファイルのレコード Avar順で親がFの最初の項目
+        private static string file_rec(string f)
+        {
+            string val = "";
+            for (Int32 i = 0; i < CobolTranslator.Avar_ix; i++)
+            {
+                if (CobolTranslator.Hvarsh(CobolTranslator.Avar[i], ref val) && CobolTranslator.ParentItem == f)
+                    return CobolTranslator.Avar[i];
+            }
+
+            Console.WriteLine("proc_codegen レコード？ " + f);
+            Environment.Exit(0);
+            return "";
+        }
+
+        //基本項目 Hchildで子の子まで
+        private static string elems(string g)
+        {
+            if (!CobolTranslator.Hchild.ContainsKey(g)) return g;
+
+            string sx = "";
+            foreach (string c in ((string)CobolTranslator.Hchild[g]).Split(','))
+            {
+                sx += (sx == "" ? "" : ",") + elems(c);
+            }
+            return sx;
+        }
+
+        //10のk乗
+        private static string pow10(Int32 k)
+        {
+            return "1".PadRight(k + 1, '0');
+        }
+
         //1行出力
         private static void w(string sx)
         {
@@ -346,7 +468,7 @@ namespace cob3.cob_set
             {
                 if (CobolTranslator.DecimalPlaces > 0)
                 {
-                    string p = "1".PadRight(CobolTranslator.DecimalPlaces + 1, '0');
+                    string p = pow10(CobolTranslator.DecimalPlaces);
                     v = "int(sprintf(\"%.15g\", (" + v + ") * " + p + ")) / " + p;
                 }
                 else

@@ -80,5 +80,30 @@ namespace cobtoc01.Tests
             }
             Assert.Equal("YYYNYYYY", Cob.Run(data, proc).Replace("\n", ""));
         }
+    
+        [Fact]
+        public void The_example_reads_in_dat_writes_outfile_and_prints_its_totals()
+        {
+            string dir = Directory.CreateTempSubdirectory("cobtoc01").FullName;
+            foreach (string f in Directory.GetFiles(Path.Combine(Cob.Root, "examples")))
+                File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            Assert.Equal("", Cob.Translate(dir, "sample"));
+            Assert.Equal("total 35 avg 11.66\nthird ok\ncd-hij\n", Cob.Perl(dir, "sample", "out.dat"));
+            Assert.Equal("apple00100\nbanan00200\ncherr00050\n", File.ReadAllText(Path.Combine(dir, "out.dat")));
+        }
+
+        [Fact]
+        public void Extend_appends_and_a_record_with_decimal_places_is_read_and_written_back()
+        {
+            string dir = Cob.Write("^+t\n^*f d.dat\n^_rec 01|x(8)|0|0|f|0|0|8|0\n" +
+                "^_nm 05|x(3)|0|0|rec|0|0|3|0\n^_amt 05|9(3)v99|0|0|rec|0|3|5|2\n^:rec nm,amt\n",
+                "open input f\nread f at end\ndisplay \"eof\"\nend-read\nclose f\ndisplay nm \"|\" amt\n" +
+                "compute amt = amt * 2 + 0.01\nopen extend f\nwrite rec\nclose f\n");
+            File.WriteAllText(Path.Combine(dir, "d.dat"), "ab 01250\n");
+            Assert.Equal("", Cob.Translate(dir, "t"));
+            Assert.Equal("ab |12.5\n", Cob.Perl(dir, "t"));
+            Cob.Perl(dir, "t");
+            Assert.Equal("ab 01250\nab 02501\nab 02501\n", File.ReadAllText(Path.Combine(dir, "d.dat")));
+        }
     }
 }
