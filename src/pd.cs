@@ -226,15 +226,14 @@ namespace cob3.cob_set
                     {
                         CobolTranslator.Hvarsh(e, ref val);
                         Int32 k = CobolTranslator._Keta;
+                        arg += ", $" + e;
                         if (CobolTranslator.PictureClause.IndexOf("x") >= 0)
                         {
                             fmt += "%-" + k + "." + k + "s";
-                            arg += ", $" + e;
                         }
                         else
                         {
                             fmt += "%0" + k + ".0f";
-                            arg += ", $" + e;
                             if (CobolTranslator.DecimalPlaces > 0) arg += " * " + pow10(CobolTranslator.DecimalPlaces);
                         }
                     }
