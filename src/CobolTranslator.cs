@@ -164,8 +164,8 @@ namespace cobtoc01
         }
 
         /// <summary>
-        /// Collects the lines after "procedure division" into Apro, skipping empty ones. Apro has
-        /// 3000 slots and writing past that throws.
+        /// Collects the lines after "procedure division" into Apro, skipping empty ones. Apro
+        /// doubles when it is full.
         /// </summary>
         public static void pd_set(string file)
         {
@@ -194,6 +194,7 @@ namespace cobtoc01
                         Cr_rn = 1;
                     }
 
+                    if (Apro_ix == Apro.Length) Array.Resize(ref Apro, Apro_ix * 2);
                     Apro[Apro_ix++] = s;
 
                     continue;
@@ -347,7 +348,7 @@ namespace cobtoc01
                     //
                     if (s.IndexOf("\"") >= 0)
                     {
-                        // Looks for "(", ")", ",", "+" or "-" inside a quoted literal. If one is
+                        // Looks for "(", ")", ",", "+", "-" or a space inside a quoted literal. If one is
                         // found, only the parts outside quotes go through array_chk2, so text
                         // inside strings is never rewritten as a subscript.
                         Int32 w = 0;
@@ -368,7 +369,7 @@ namespace cobtoc01
                             {
                                 if(s[j] == '(' || s[j] == ')' ||
                                    s[j] == ',' || s[j] == '+' ||
-                                   s[j] == '-'
+                                   s[j] == '-' || s[j] == ' '
                                 )
                                 {
                                     del = 1;//削除対象
@@ -690,7 +691,6 @@ namespace cobtoc01
                         // expressions are left alone.
                         if (i - 1 >= 0 && ss[i] == "(")
                         {
-                            blo = i;
                             p1 = i;
                             bool val = Hvarsh(ss[i - 1], ref s3);
                             if (val == true && _Ocurs_set != "0")//配列
@@ -724,7 +724,11 @@ namespace cobtoc01
                                     }
 
                                     array_set2(_Ocurs_set, ref s2);
+                                    // The commas inside the subscript turn into chained Perl
+                                    // subscripts, for example "[i-1,j-1]" becomes "[i-1][j-1]".
+                                    s2 = s2.Replace(",", "][");
                                     da = s1 + s2 + " " + s3;
+                                    blo = i;
                                     break;
                                 }
                             }
@@ -733,9 +737,6 @@ namespace cobtoc01
 
                 } while (blo >= 0);
                       
-                // The remaining commas turn multi-dimension subscripts into chained Perl
-                // subscripts, for example "[i-1,j-1]" becomes "[i-1][j-1]".
-                da = da.Replace(",", "][");
                 sx = da;
             }
 
@@ -1429,9 +1430,9 @@ namespace cobtoc01
                                         false,
                                         Encoding.GetEncoding("Shift_JIS"));
 
-            string s11 = "###################################################################";
+            string s11 = "#!/usr/bin/perl";
             wr.WriteLine(s11);
-            s11 = "#!/usr/bin/perl";
+            s11 = "###################################################################";
             wr.WriteLine(s11);
             s11 = "###################################################################";
             wr.WriteLine(s11);

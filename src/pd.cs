@@ -15,11 +15,11 @@ namespace cob3.cob_set
         //Hout 次の位置
         public static Int32 Pcnt = 0;
 
-        //節段落名 proc_paraで登録
+        //節段落名 proc_paraで登録 大きさはMainで行数分
         public static Int32 Pa_idx = 0;
-        public static string[] Para = new string[3000];
-        public static Int32[] Pa_kbn = new Int32[3000];//1節 0段落
-        public static Int32[] Pa_ichi = new Int32[3000];//ラベルのHout位置
+        public static string[] Para;
+        public static Int32[] Pa_kbn;//1節 0段落
+        public static Int32[] Pa_ichi;//ラベルのHout位置
 
         //ブロックの深さとその字下げ
         public static Int32 if_dep = 0;

@@ -21,9 +21,9 @@ namespace cobtoc01.Tests
             var p = new ProcessStartInfo(exe, args) { WorkingDirectory = dir, RedirectStandardOutput = true };
             if (outfile != null) p.Environment["OUTFILE"] = outfile;
             using var proc = Process.Start(p);
-            string o = proc.StandardOutput.ReadToEnd();
-            proc.WaitForExit();
-            return o.Replace("\r", "");
+            var o = proc.StandardOutput.ReadToEndAsync();
+            if (!proc.WaitForExit(60000)) proc.Kill();
+            return o.Result.Replace("\r", "");
         }
 
         //translates NAME.txt in dir to NAME.pl and returns what the translator printed

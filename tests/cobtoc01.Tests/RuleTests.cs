@@ -22,6 +22,7 @@ namespace cobtoc01.Tests
             Assert.Equal("move tbl[i-1] to tbl[2]", Chk("move tbl ( i ) to tbl ( 3 )"));
             Assert.Equal("move tbl2[i-1][j+0] to tbl2[2][j-2]", Chk("move tbl2 ( i , j + 1 ) to tbl2 ( 3 , j - 1 )"));
             Assert.Equal("compute i = ( i + j ) * 2", Chk("compute i = ( i + j ) * 2"));
+            Assert.Equal("move tbl[0] to i , j", Chk("move tbl ( 1 ) to i , j"));
         }
 
         [Fact]

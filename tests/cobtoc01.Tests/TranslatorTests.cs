@@ -12,6 +12,9 @@ namespace cobtoc01.Tests
                 "_main section\ndisplay \"start\"\n_p1\ndisplay \"p1\"\n" +
                 "_p2\ndisplay \"p2\"\nstop run\n_p3\ndisplay \"never\"\n");
             Assert.Equal("start\np1\np2\n", o);
+            string many = "";
+            for (int n = 0; n < 3001; n++) many += "_q" + n + "\n";
+            Assert.Equal("end\n", Cob.Run("^+t\n", many + "display \"end\"\n"));
         }
 
         [Fact]
@@ -43,8 +46,8 @@ namespace cobtoc01.Tests
                 "set ix to 2\nset ix up by 3\nset i to ix\nset ix down by 1\ndisplay ix \" \" i\n" +
                 "move 9 to m2 ( i , ix - 2 )\ndisplay m2 ( 5 , 2 )\n" +
                 "move \"abcdef\" to w\nmove \"xyzxyz\" to v\nmove w { 2 : 3 } to v { 1 : 3 }\n" +
-                "display v \" \" v { 4 : } w { 6 : 1 }\n");
-            Assert.Equal("7 14 21 22\n14 12 21 14\n21 7\nq=3 r=2\n3.33 3\n4 5\n9\nbcdxyz xyzf\n", o);
+                "display v \" \" v { 4 : } w { 6 : 1 }\nmove \"x  y\" to w { 2 : 4 }\ndisplay w\n");
+            Assert.Equal("7 14 21 22\n14 12 21 14\n21 7\nq=3 r=2\n3.33 3\n4 5\n9\nbcdxyz xyzf\nax  yf\n", o);
         }
     
         [Fact]
@@ -71,14 +74,15 @@ namespace cobtoc01.Tests
             string data = "^+t\n^_s1 01|x(2)|0|0|+|0|0|2|0\n^_s2 01|x(2)|0|0|+|0|0|2|0\n" +
                 "^_n1 01|9(2)|0|0|+|0|0|2|0\n^_n2 01|9(2)|0|0|+|0|0|2|0\n";
             string[] conds = { "s1 < s2", "n1 > n2", "n1 = 10.0", "n1 not = 10", "not n1 < n2",
-                               "s1 not > s2", "s2 = spaces", "not ( n1 = 9 or n2 = 10 )" };
+                               "s1 not > s2", "s2 = spaces", "not ( n1 = 9 or n2 = 10 )",
+                               "( n1 = 9 ) or ( \"1-0\" = s1 )" };
             string proc = "move \"10\" to s1\nmove \"9\" to s2\nmove 10 to n1\nmove 9 to n2\n";
             foreach (string c in conds)
             {
                 if (c == "s2 = spaces") proc += "move space to s2\n";
                 proc += "if " + c + "\ndisplay \"Y\"\nelse\ndisplay \"N\"\nend-if\n";
             }
-            Assert.Equal("YYYNYYYY", Cob.Run(data, proc).Replace("\n", ""));
+            Assert.Equal("YYYNYYYYN", Cob.Run(data, proc).Replace("\n", ""));
         }
     
         [Fact]
