@@ -1672,18 +1672,16 @@ namespace cobtoc01
         {
             string key0 = key;
 
-            string key2 = "";
-            _Ocurs_set = key2;
-            ParentItem = key2;
-            _Ocurs = key2;
-            _Redf = key2;
-            PictureClause = key2;
-            DataLevel = key2;
+            _Ocurs_set = "";
+            ParentItem = "";
+            _Ocurs = "";
+            _Redf = "";
+            PictureClause = "";
+            DataLevel = "";
 
-            Int32 four = -1;
-            DecimalPlaces = four;
-            _Keta = four;
-            _Offs = four;
+            DecimalPlaces = -1;
+            _Keta = -1;
+            _Offs = -1;
 
             // A leading '$' is dropped so a Perl-style name such as "$cnt" finds the same entry as
             // "cnt".
