@@ -671,7 +671,6 @@ namespace cobtoc01
             if (sx.IndexOf("(") >= 0 && sx.IndexOf(")") >= 0)
             {
                 int blo = 0;
-                Int32 n = -1;
                 String da = sx;
                 Int32 cnt;
                 // Converts one subscript group per pass and then splits the rebuilt line again.
@@ -682,10 +681,9 @@ namespace cobtoc01
                     cnt = ss.Length;
                     for (Int32 i = 0; i < cnt; i++)
                     {
-                        n = -1;
-                        Int32 p2 = n;
-                        Int32 p1 = n;
-                        blo = n;
+                        Int32 p2 = -1;
+                        Int32 p1 = -1;
+                        blo = -1;
                         // A "(" only counts as a subscript when the token before it is a known
                         // item with occurs dimensions. Parentheses used for grouping in
                         // expressions are left alone.
@@ -791,8 +789,7 @@ namespace cobtoc01
 
                 }
 
-                String da = String.Join(" ", ss);
-                sx = da;
+                sx = String.Join(" ", ss);
             }
 
 
