@@ -393,14 +393,14 @@ namespace cobtoc01
                             // With empty parts removed, the parts at even positions are taken as
                             // the text outside quotes. This holds only when the line does not
                             // start with a quote and contains no empty literal "".
-                            string[] err = s.Split(new char[] { '"' }, StringSplitOptions.RemoveEmptyEntries);
-                            for (Int32 j = 0; j < err.Length; j += 2)
+                            string[] parts = s.Split(new char[] { '"' }, StringSplitOptions.RemoveEmptyEntries);
+                            for (Int32 j = 0; j < parts.Length; j += 2)
                             {
-                                array_chk2(ref err[j]);
-                                err[j] = ' ' + err[j] + ' ';
+                                array_chk2(ref parts[j]);
+                                parts[j] = ' ' + parts[j] + ' ';
                             }
 
-                            string sj = String.Join("\"", err);
+                            string sj = String.Join("\"", parts);
                             if (end_w == 1) sj = sj + '"';
 
                             s = sj;
