@@ -1615,12 +1615,6 @@ namespace cobtoc01
                 Out_F_open = 1;
             }
 
-            // Always returns 1, so the file backend gives callers no usable line position, unlike
-            // Fwrite_h.
-            Int32 i = 0;
-
-            i++;
-
             // Only the file backend escapes double quotes. The hash backend stores the line
             // unchanged apart from the '~' replacement.
             if (sx.IndexOf("\"") >= 0)
@@ -1637,7 +1631,9 @@ namespace cobtoc01
 
             Out_F_sw.Write(sx + Out_F_sw.NewLine);
 
-            return i;
+            // Always returns 1, so the file backend gives callers no usable line position, unlike
+            // Fwrite_h.
+            return 1;
         }
 
         public static Int32 Fwrite_h(String kbn, String kbn2, string sx)
